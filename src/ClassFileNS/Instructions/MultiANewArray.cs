@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using JavaBytecodeEditor.ClassFileNS.Attributes;
+using JavaBytecodeEditor.ClassFileNS.Constants;
+
+namespace JavaBytecodeEditor.ClassFileNS.Instructions
+{
+    /// <summary>
+    /// 多次元配列の新規オブジェクトを生成する。
+    /// 開始が0xC5
+    /// </summary>
+    public class MultiANewArray : Instruction
+    {
+        private JavaBytecodeEditor.ClassFileNS.Constants.Class _ref = null;
+        public JavaBytecodeEditor.ClassFileNS.Constants.Class Class
+        {
+            get
+            {
+                if (_ref == null) throw new InvalidOperationException("Not initialized");
+                return _ref;
+            }
+            set
+            {
+                if (value == null) throw new ArgumentNullException("value");
+                // A constant from another class file's pool would emit an index that has no
+                // meaning here.
+                if (value.Pool != Code.ClassFile.Constants) throw new ArgumentException("Pool mismatch", "value");
+                _ref = value;
+                // Registering lets the pool redirect this instruction when the constant is
+                // replaced.
+                _ref.AddReference(this);
+            }
+        }
+        /// <summary>
+        /// Emitted as a single byte after the two-byte class index.
+        /// </summary>
+        public byte Dimentions { get; set; }
+
+        public MultiANewArray(JCode owner, ushort index, byte dimension)
+            : base(owner, ByteCode.MultiANewArray)
+        {
+            this.Class = (JavaBytecodeEditor.ClassFileNS.Constants.Class)owner.ClassFile.Constants[index];
+            this.Dimentions = dimension;
+        }
+
+        public override byte[] Emit(ushort offset, Dictionary<ushort, LabelPatchInfo> labelPatch)
+        {
+            // The operand is the pool index of the class constant, in big-endian order.
+            byte[] tmp = Helpers.ToBytesBE(Class.Number);
+            return new byte[] { 0xC5, tmp[0], tmp[1], this.Dimentions };
+        }
+
+        public override string ToString()
+        {
+            return String.Format("MultiANewArray {1} {0}", Class.Explain(), this.Dimentions);
+        }
+
+        protected override IEnumerable<Constant> GetReferences()
+        {
+            yield return _ref;
+        }
+
+        protected override void RedirectReference(Constant orig, Constant current)
+        {
+            if (object.ReferenceEquals(orig, this.Class))
+            {
+                this.Class = (JavaBytecodeEditor.ClassFileNS.Constants.Class)current;
+            }
+        }
+    }
+}
