@@ -40,6 +40,9 @@ namespace JavaBytecodeEditor
             System.Windows.Forms.TreeNode treeNode10 = new System.Windows.Forms.TreeNode("长整数");
             System.Windows.Forms.TreeNode treeNode11 = new System.Windows.Forms.TreeNode("单精度浮点数");
             System.Windows.Forms.TreeNode treeNode12 = new System.Windows.Forms.TreeNode("双精度浮点数");
+            System.Windows.Forms.TreeNode treeNode17 = new System.Windows.Forms.TreeNode("方法句柄");
+            System.Windows.Forms.TreeNode treeNode18 = new System.Windows.Forms.TreeNode("方法类型");
+            System.Windows.Forms.TreeNode treeNode19 = new System.Windows.Forms.TreeNode("动态调用点");
             System.Windows.Forms.TreeNode treeNode13 = new System.Windows.Forms.TreeNode("常量池", new System.Windows.Forms.TreeNode[] {
             treeNode2,
             treeNode3,
@@ -51,7 +54,10 @@ namespace JavaBytecodeEditor
             treeNode9,
             treeNode10,
             treeNode11,
-            treeNode12});
+            treeNode12,
+            treeNode17,
+            treeNode18,
+            treeNode19});
             System.Windows.Forms.TreeNode treeNode14 = new System.Windows.Forms.TreeNode("字段");
             System.Windows.Forms.TreeNode treeNode15 = new System.Windows.Forms.TreeNode("方法");
             System.Windows.Forms.TreeNode treeNode16 = new System.Windows.Forms.TreeNode("属性");
@@ -107,6 +113,12 @@ namespace JavaBytecodeEditor
             treeNode11.Text = "单精度浮点数";
             treeNode12.Name = "CDoubleRoot";
             treeNode12.Text = "双精度浮点数";
+            treeNode17.Name = "CMethodHandleRoot";
+            treeNode17.Text = "方法句柄";
+            treeNode18.Name = "CMethodTypeRoot";
+            treeNode18.Text = "方法类型";
+            treeNode19.Name = "CInvokeDynamicRoot";
+            treeNode19.Text = "动态调用点";
             treeNode13.Name = "CPoolRoot";
             treeNode13.Text = "常量池";
             treeNode14.Name = "FieldRoot";

@@ -4,6 +4,7 @@ using JavaBytecodeEditor.ClassFileNS.Attributes;
 using JavaBytecodeEditor.ClassFileNS.Constants;
 using JavaBytecodeEditor.ClassFileNS.OptimizerNS;
 using JavaBytecodeEditor.Panels;
+using Microsoft.Collections.Extensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +38,9 @@ namespace JavaBytecodeEditor
             ConstantMap.Add(typeof(Integer), "CIntRoot");
             ConstantMap.Add(typeof(Long), "CLongRoot");
             ConstantMap.Add(typeof(Utf8), "CUtf8Root");
+            ConstantMap.Add(typeof(MethodHandle), "CMethodHandleRoot");
+            ConstantMap.Add(typeof(MethodType), "CMethodTypeRoot");
+            ConstantMap.Add(typeof(InvokeDynamic), "CInvokeDynamicRoot");
         }
 
         private FormDriver driver;
@@ -226,6 +230,9 @@ namespace JavaBytecodeEditor
             treeView1.Nodes["CPoolRoot"].Nodes["CIntRoot"].Nodes.Clear();
             treeView1.Nodes["CPoolRoot"].Nodes["CLongRoot"].Nodes.Clear();
             treeView1.Nodes["CPoolRoot"].Nodes["CUtf8Root"].Nodes.Clear();
+            treeView1.Nodes["CPoolRoot"].Nodes["CMethodHandleRoot"].Nodes.Clear();
+            treeView1.Nodes["CPoolRoot"].Nodes["CMethodTypeRoot"].Nodes.Clear();
+            treeView1.Nodes["CPoolRoot"].Nodes["CInvokeDynamicRoot"].Nodes.Clear();
 
             treeView1.Nodes["FieldRoot"].Nodes.Clear();
             treeView1.Nodes["MethodRoot"].Nodes.Clear();

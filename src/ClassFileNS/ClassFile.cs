@@ -1,4 +1,5 @@
 using JavaBytecodeEditor.ClassFileNS.Constants;
+using Microsoft.Collections.Extensions;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -73,7 +73,7 @@ namespace JavaBytecodeEditor.ClassFileNS {
                     case 15: c = new MethodHandle(this, rdr); break;
                     case 16: c = new MethodType(this, rdr); break;
 
-                    case 18: c = new InvokeDynamic(this, rdr); break;
+                    case 18: c = new Constants.InvokeDynamic(this, rdr); break;
 
 
                     default:

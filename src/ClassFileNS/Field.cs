@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using JavaBytecodeEditor.ClassFileNS.Constants;
+using Microsoft.Collections.Extensions;
 
 namespace JavaBytecodeEditor.ClassFileNS
 {

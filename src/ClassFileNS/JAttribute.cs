@@ -106,8 +106,6 @@ namespace JavaBytecodeEditor.ClassFileNS
             {
                 return new JUnknownAttribute(owner, name, data, directParent);
             }
-            // BootstrapMethods has no case here, so this method returns it as an unknown
-            // attribute.
             switch (name.Content)
             {
                 case "ConstantValue": return new JConstantValue(owner, name, data, directParent);
@@ -122,6 +120,7 @@ namespace JavaBytecodeEditor.ClassFileNS
                 case "LocalVariableTable": return new LocalVariableTable(owner, name, data, directParent);
                 case "LocalVariableTypeTable": return new LocalVariableTypeTable(owner, name, data, directParent);
                 case "LineNumberTable": return new LineNumberTable(owner, name, data, directParent);
+                case "BootstrapMethods": return new BootstrapMethods(owner, name, data, directParent);
             }
             return new JUnknownAttribute(owner, name, data, directParent);
         }

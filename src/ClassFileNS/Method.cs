@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using JavaBytecodeEditor.ClassFileNS.Constants;
+using Microsoft.Collections.Extensions;
 
 namespace JavaBytecodeEditor.ClassFileNS
 {
@@ -120,7 +121,7 @@ namespace JavaBytecodeEditor.ClassFileNS
         public string FormatUser()
         {
             // Uses the fields directly, so no exception is thrown before initialisation.
-            return String.Format("Method: {0}{1}", _name.Content, _type.Content);
+            return string.Format("Method: {0}{1}", _name.Content, _type.Content);
         }
 
         /// <summary>
@@ -128,7 +129,7 @@ namespace JavaBytecodeEditor.ClassFileNS
         /// </summary>
         public override string ToString()
         {
-            return String.Format("{0} {2} {1}", Access, _type, _name);
+            return string.Format("{0} {2} {1}", Access, _type, _name);
         }
 
         IEnumerable<Constant> IReferencer.GetReferences()

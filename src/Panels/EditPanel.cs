@@ -1,10 +1,5 @@
-using FastColoredTextBoxNS;
-
 using System;
 using System.Windows.Forms;
-
-
-using Be.Windows.Forms;
 
 using JavaBytecodeEditor;
 using JavaBytecodeEditor.ClassFileNS;
@@ -15,9 +10,14 @@ using JavaBytecodeEditor.ClassFileNS.Assembler;
 
 namespace JavaBytecodeEditor.Panels
 {
+    /// <summary>
+    /// 编辑面板基类
+    /// </summary>
     public class EditPanel : UserControl
     {
-        // Events
+        /// <summary>
+        /// 更新事件触发
+        /// </summary>
         public event Action Updated;
 
         public EditPanel()
@@ -27,6 +27,9 @@ namespace JavaBytecodeEditor.Panels
             this.Disposed += (a, b) => { Updated = null; };
         }
 
+        /// <summary>
+        /// 触发更新，通知当前视图内容发生了修改，需要更新界面
+        /// </summary>
         protected void SignalUpdate()
         {
             // Nothing is raised when no handler is attached.

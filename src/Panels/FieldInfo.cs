@@ -70,7 +70,7 @@ namespace JavaBytecodeEditor.Panels {
         private void cbPrivate_CheckedChanged(object sender, EventArgs e) {
             if (cbPrivate.Checked) {
                 if (cbPublic.Checked) { cbPublic.Checked = false; }
-                if (cbProtected.Checked) { cbPrivate.Checked = false; }
+                if (cbProtected.Checked) { cbProtected.Checked = false; }
                 cbPublic.Enabled = false;
                 cbProtected.Enabled = false;
             } else {

@@ -44,7 +44,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Assembler
 
             #region Manual added
             "Ldc", "Ldc2", "InstanceOf", "CheckCast", "New",
-            "InvokeStatic", "InvokeSpecial", "InvokeVirtual", "InvokeInterface",
+            "InvokeStatic", "InvokeSpecial", "InvokeVirtual", "InvokeInterface", "InvokeDynamic",
             "ANewArray", "MultiANewArray", "NewArray", "PutField", "PutStatic",
             "GetField", "GetStatic",
             "SIPush",
@@ -93,9 +93,9 @@ namespace JavaBytecodeEditor.ClassFileNS.Assembler
                     // patch where they must go.
                     byte[] inst_block = inst.Emit(cOffset, patch);
 
-                    // LookupSwitch pads itself to alignment and carries a table, so only it may
+                    // The switches pad themselves to alignment and carry a table, so only they may
                     // exceed six bytes.
-                    if (!(inst is LookupSwitch)) // Special treatment for align.
+                    if (!(inst is LookupSwitch || inst is TableSwitch)) // Special treatment for align.
                         Debug.Assert(inst_block.Length < 7);
                     // checked stops code past 65535 bytes from wrapping the offset around.
                     cOffset = checked((ushort)(cOffset + (ushort)inst_block.Length));

@@ -5,6 +5,7 @@ using System.Linq;
 using JavaBytecodeEditor.ClassFileNS.Constants;
 using JavaBytecodeEditor.ClassFileNS.Disassembler;
 using JavaBytecodeEditor.ClassFileNS.Assembler;
+using Microsoft.Collections.Extensions;
 
 namespace JavaBytecodeEditor.ClassFileNS.Attributes {
   public class JCode : JAttribute {
@@ -21,6 +22,11 @@ namespace JavaBytecodeEditor.ClassFileNS.Attributes {
     public ushort MaxStack { get { return maxStack; } set { maxStack = value; } }
     public ushort MaxLocal { get { return maxLocal; } set { maxLocal = value; } }
     internal Dictionary<string, ushort> labels = new Dictionary<string, ushort>();
+    /// <summary>
+    /// Label of the offset just past the last instruction, named after the code length read, where
+    /// local variable ranges and exception ranges usually end.
+    /// </summary>
+    private readonly string endLabel;
 
     #region class ExceptionEntry
     public class ExceptionEntry : IReferencer {
@@ -86,6 +92,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Attributes {
       byte[] codeData = new byte[CodeLength];
       Array.Copy(data, 8, codeData, 0, CodeLength);
       Code = DASM.Disassemble(this,codeData);
+      endLabel = string.Format("BC_{0:x4}", CodeLength);
       ushort ExceptionTableSize = Helpers.GetU16BE(data, 8 + CodeLength);
       ExceptionTable.Capacity = ExceptionTableSize;
       // While ZeroIsNull is set, pool index 0 yields null instead of failing, so a catch-all
@@ -123,6 +130,8 @@ namespace JavaBytecodeEditor.ClassFileNS.Attributes {
         // label targets from that map, so assembly must come first.
         labels.Clear();
         byte[] c = ASM.Assemble(Code, labels);
+        // No instruction starts at the end of the code, so that offset gets its label here.
+        labels.Add(endLabel, checked((ushort)c.Length));
         ms.Write(Helpers.ToBytesBE(c.Length), 0, 4);
         ms.Write(c, 0, c.Length);
         ms.Write(Helpers.ToBytesBE((ushort)this.ExceptionTable.Count), 0, 2);

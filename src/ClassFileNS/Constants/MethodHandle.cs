@@ -97,7 +97,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Constants
             IEnumerable<byte> bytes = new byte[] { (byte)Type };
 
             // One kind byte followed by the two-byte big-endian pool index of the reference.
-            bytes = Helpers.Concat(bytes, Helpers.ToBytesBE(Pool[Reference]));
+            bytes = bytes.Concat(Helpers.ToBytesBE(Pool[Reference]));
 
             return bytes.ToArray();
         }

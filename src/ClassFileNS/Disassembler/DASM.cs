@@ -442,6 +442,11 @@ namespace JavaBytecodeEditor.ClassFileNS.Disassembler
                         retVal.Add(inst = new InvokeInterface(owner, Helpers.GetU16BE(code, c + 1), code[c + 3]));
                         s = 5;
                         break;
+                    case ByteCode.InvokeDynamic:
+                        // The two bytes after the index are always zero and are not kept.
+                        retVal.Add(inst = new InvokeDynamic(owner, Helpers.GetU16BE(code, c + 1)));
+                        s = 5;
+                        break;
                     case ByteCode.ANewArray:
                         retVal.Add(inst = new ANewArray(owner, Helpers.GetU16BE(code, c + 1)));
                         s = 3;
@@ -483,7 +488,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Disassembler
                     // offset and jump table, so the step is how far that index moved from the
                     // opcode offset.
                     default:
-                        // Opcodes not listed in any group, such as jsr, ret or invokedynamic,
+                        // Opcodes not listed in any group, such as jsr or ret,
                         // abort disassembly here instead of being skipped.
                         throw new NotImplementedException();
                         #endregion

@@ -52,7 +52,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
 
         public override string ToString()
         {
-            return String.Format("MultiANewArray {1} {0}", Class.Explain(), this.Dimentions);
+            return string.Format("MultiANewArray {1} {0}", Class.Explain(), this.Dimentions);
         }
 
         protected override IEnumerable<Constant> GetReferences()

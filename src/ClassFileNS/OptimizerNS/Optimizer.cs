@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using JavaBytecodeEditor.ClassFileNS.Attributes;
+using Microsoft.Collections.Extensions;
 
 namespace JavaBytecodeEditor.ClassFileNS.OptimizerNS
 {
