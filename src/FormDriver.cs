@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 
 namespace JavaBytecodeEditor
@@ -12,6 +13,14 @@ namespace JavaBytecodeEditor
 
         public FormDriver()
         {
+            // The first window opens once the message loop runs: its open dialog may be cancelled
+            // at once, and the loop must be running to end then.
+            Application.Idle += OpenFirstForm;
+        }
+
+        private void OpenFirstForm(object sender, EventArgs e)
+        {
+            Application.Idle -= OpenFirstForm;
             SpawnNewForm();
         }
 

@@ -28,7 +28,9 @@ namespace JavaBytecodeEditor.Panels {
             ClassFile cf = attr.ClassFile;
             if (attr is JCode) {
                 p.rtbContent.Text = ((JCode)attr).Disassemble();
-                p.ColourListing();
+                // Colours are set once the box has its handle and its text: colours set earlier are
+                // not kept by every WinForms.
+                p.rtbContent.HandleCreated += (s, e) => p.rtbContent.BeginInvoke(new Action(p.ColourListing));
             } else if (attr is SingleUtf8Attribute) {
                 var single = (SingleUtf8Attribute)attr;
                 p.Edit(single.Content.Content, lines => single.Content = cf.Constants.CreateUtf8(string.Join("\n", lines)));
