@@ -29,6 +29,11 @@ namespace JavaBytecodeEditor.Panels
         {
             InitializeComponent();
             method = m;
+            // Set before the boxes are filled, because their handlers read it.
+            if (m.ClassFile.IsInterface && m.ClassFile.VersionMajor >= 52) // Java 8
+            {
+                isJava8Interface = true; // interface methods may be anything except protected or native
+            }
 
             // Fill in visual elements from Method instance
             cbPublic.Checked = m.Access.HasFlag(Public);
@@ -60,10 +65,6 @@ namespace JavaBytecodeEditor.Panels
                 {
                     cbPublic.Enabled = cbAbstract.Enabled = false;
                     cbPublic.Checked = cbAbstract.Checked = true; // force interface methods to be public and abstract
-                }
-                else // Java 8
-                {
-                    isJava8Interface = true; // interface methods may be anything except protected or native
                 }
             }
         }

@@ -64,6 +64,19 @@ namespace JavaBytecodeEditor.Tests
             Assert.NotEmpty(UI.Node(form, "FieldRoot").Nodes);
         }
 
+        [Theory]
+        [InlineData("Classic")]
+        [InlineData("Modern")]
+        public void EveryNodeWithContentShowsAPanel(string name)
+        {
+            FormMain form = UI.Open(UI.DataPath(name));
+            foreach (TreeNode node in UI.Tree(form).Nodes.Cast<TreeNode>().SelectMany(Descendants).ToList())
+            {
+                if (node.Tag != null || node.Name == "CPoolRoot" || node.Name == "ClassInfo")
+                    Assert.NotNull(UI.Select(form, node));
+            }
+        }
+
         [Fact]
         public void SaveWritesAnUnchangedClassBackByteForByte()
         {
@@ -184,6 +197,147 @@ namespace JavaBytecodeEditor.Tests
             Assert.Equal("Renamed.java", ((ClassFileNS.Attributes.SourceFile)saved.Attributes["SourceFile"].First()).Content.Content);
             var thrown = (ClassFileNS.Attributes.JExceptions)saved.Methods.First(m => m.Name.Content == "fail").Attributes["Exceptions"].First();
             Assert.Equal(new[] { "java/lang/Error", "java/lang/Exception" }, thrown.Select(c => c.Name.Content).OrderBy(n => n));
+        }
+
+        /// <summary>
+        /// Answers the search dialog that the menu item opens, and tells whether the program said
+        /// that nothing more was found.
+        /// </summary>
+        private static bool Search(FormMain form, string menu, string text, bool caseSensitive)
+        {
+            UI.Answer(f => f is DialogueStringSearch, d =>
+            {
+                UI.Find<TextBox>(d, "tbContent").Text = text;
+                UI.Find<CheckBox>(d, "cbCaseSensitive").Checked = caseSensitive;
+                UI.Click(d, "确定");
+            });
+            return FindNext(form, () => UI.Menu(form, menu).PerformClick());
+        }
+
+        private static bool FindNext(FormMain form, Action act = null)
+        {
+            bool told = false;
+            var timer = new Timer { Interval = 20 };
+            timer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Text == "查找" && !(f is DialogueStringSearch));
+                if (box == null) return;
+                told = true;
+                UI.Click(box, "OK");
+            };
+            timer.Start();
+            (act ?? (() => UI.Menu(form, "tsFindNext").PerformClick()))();
+            timer.Dispose();
+            return told;
+        }
+
+        [Fact]
+        public void StringReferenceSearchFollowsTheCaseChoice()
+        {
+            FormMain form = UI.Open(UI.DataPath("Classic"));
+            TreeNode before = UI.Tree(form).SelectedNode;
+            Assert.True(Search(form, "tsFindStringConstant", "hello FROM", true));
+            Assert.Same(before, UI.Tree(form).SelectedNode);
+            Assert.False(Search(form, "tsFindStringConstant", "hello FROM", false));
+            Assert.Equal(UI.Node(form, "CPoolRoot", "CStringRoot"), UI.Tree(form).SelectedNode.Parent);
+            Assert.EndsWith(" Hello from Classic", UI.Tree(form).SelectedNode.Text);
+        }
+
+        [Fact]
+        public void Utf8SearchSelectsAUtf8Constant()
+        {
+            FormMain form = UI.Open(UI.DataPath("Classic"));
+            Assert.False(Search(form, "tsFindUtf8Constant", "LocalVariableTable", true));
+            Assert.Equal(UI.Node(form, "CPoolRoot", "CUtf8Root"), UI.Tree(form).SelectedNode.Parent);
+            Assert.EndsWith(" LocalVariableTable", UI.Tree(form).SelectedNode.Text);
+        }
+
+        [Fact]
+        public void FindNextWalksTheMatchesAndStartsAgainAfterItsMessage()
+        {
+            FormMain form = UI.Open(UI.DataPath("Classic"));
+            var strings = UI.Node(form, "CPoolRoot", "CStringRoot").Nodes.Cast<TreeNode>();
+            TreeNode[] matches = strings.Where(n => n.Text.Substring(n.Text.IndexOf(' ')).ToLowerInvariant().Contains("o")).ToArray();
+            Assert.True(matches.Length > 2);
+
+            Assert.False(Search(form, "tsFindStringConstant", "O", false));
+            var seen = new System.Collections.Generic.List<TreeNode> { UI.Tree(form).SelectedNode };
+            while (!FindNext(form)) seen.Add(UI.Tree(form).SelectedNode);
+            Assert.Equal(matches, seen);
+            Assert.False(FindNext(form));
+            Assert.Same(matches[0], UI.Tree(form).SelectedNode);
+        }
+
+        [Fact]
+        public void RenumberingDropsUnusedConstantsAndPutsLdcLoadedOnesFirst()
+        {
+            FormMain form = UI.Open(UI.DataPath("Classic"));
+            EditPanel panel = UI.Select(form, UI.Node(form, "CPoolRoot", "CStringRoot").Nodes.Cast<TreeNode>().First(n => n.Text.EndsWith(" done")));
+            UI.Find<TextBox>(panel, "tbValue1").Text = "finished";
+            UI.Find<Button>(panel, "btnSave").PerformClick();
+            Assert.Contains(UI.Node(form, "CPoolRoot", "CUtf8Root").Nodes.Cast<TreeNode>(), n => n.Text.EndsWith(" done"));
+
+            UI.Menu(form, "tsCPoolRenumber").PerformClick();
+
+            Assert.DoesNotContain(UI.Node(form, "CPoolRoot", "CUtf8Root").Nodes.Cast<TreeNode>(), n => n.Text.EndsWith(" done"));
+            var constants = UI.Node(form, "CPoolRoot").Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<TreeNode>()).Select(n => (ClassFileNS.Constant)n.Tag).OrderBy(c => c.Number).ToList();
+            Assert.Equal(1, constants[0].Number);
+            Assert.Contains(constants[0].GetReferencers(), r => r is ClassFileNS.Instructions.Ldc);
+            int loaded = constants.Count(c => c.GetReferencers().Any(r => r is ClassFileNS.Instructions.Ldc));
+            Assert.All(constants.Take(loaded), c => Assert.Contains(c.GetReferencers(), r => r is ClassFileNS.Instructions.Ldc));
+            int slots = constants.Sum(c => c is ClassFileNS.Constants.Long || c is ClassFileNS.Constants.Double ? 2 : 1);
+            Assert.Equal(slots, constants.Last().Number + (constants.Last() is ClassFileNS.Constants.Long || constants.Last() is ClassFileNS.Constants.Double ? 1 : 0));
+        }
+
+        private static string[] AttributeNames(FormMain form)
+        {
+            return UI.Tree(form).Nodes.Cast<TreeNode>().SelectMany(Descendants).Where(n => n.Tag is ClassFileNS.JAttribute).Select(n => n.Text).Distinct().OrderBy(n => n).ToArray();
+        }
+
+        private static System.Collections.Generic.IEnumerable<TreeNode> Descendants(TreeNode node)
+        {
+            return new[] { node }.Concat(node.Nodes.Cast<TreeNode>().SelectMany(Descendants));
+        }
+
+        [Fact]
+        public void CleaningAttributesFollowsTheTwoAnswers()
+        {
+            FormMain form = UI.Open(UI.DataPath("Classic"));
+            UI.AnswerMessages("优化", "Yes", "No");
+            UI.Menu(form, "tsCleanAttr").PerformClick();
+            Assert.Equal(new[] { "Code", "ConstantValue", "Deprecated", "Exceptions", "LocalVariableTable", "Signature" }, AttributeNames(form));
+
+            UI.AnswerMessages("优化", "No");
+            UI.Menu(form, "tsCleanAttr").PerformClick();
+            Assert.Equal(new[] { "Code", "ConstantValue" }, AttributeNames(form));
+        }
+
+        [Fact]
+        public void JarCacheIsSavedAsADeflatedBinaryFormatterGraph()
+        {
+            string jar = Path.Combine(temp, "classes.jar");
+            using (ZipArchive zip = ZipFile.Open(jar, ZipArchiveMode.Create))
+            {
+                zip.CreateEntryFromFile(UI.DataPath("Classic"), "Classic.class");
+                zip.CreateEntryFromFile(UI.DataPath("Modern"), "pkg/Modern.class");
+                zip.CreateEntry("META-INF/MANIFEST.MF");
+            }
+            string cache = Path.Combine(temp, "classes.cpiz");
+            FormMain form = UI.Open(UI.DataPath("Classic"));
+            UI.ChooseFile("Open", jar);
+            UI.ChooseFile("Save As", cache);
+            UI.Menu(form, "构建Jar缓存ToolStripMenuItem").PerformClick();
+
+            CachedJarClassPath read;
+            using (Stream s = File.OpenRead(cache))
+            using (var inflated = new DeflateStream(s, CompressionMode.Decompress))
+            {
+                read = (CachedJarClassPath)new BinaryFormatter().Deserialize(inflated);
+            }
+            Assert.Equal(new[] { "Classic", "Modern" }, read.Classes.Keys.OrderBy(k => k));
+            Assert.Equal("java/lang/Record", read.Classes["Modern"].SuperName);
+            Assert.Contains("main([Ljava/lang/String;)V", read.Classes["Classic"].Methods.Keys);
+            Assert.Contains("ANSWER;I", read.Classes["Classic"].Fields.Keys);
         }
     }
 }

@@ -34,11 +34,20 @@ namespace JavaBytecodeEditor.Tests
         }
 
         /// <summary>
-        /// Answers the next message box with the given caption by its button.
+        /// Answers the next message boxes with the given caption, one button each, in turn.
         /// </summary>
-        public static void AnswerMessage(string caption, string button)
+        public static void AnswerMessages(string caption, params string[] buttons)
         {
-            Answer(f => f.Text == caption && !(f is DialogueStringSearch), f => Click(f, button));
+            var answers = new System.Collections.Generic.Queue<string>(buttons);
+            var timer = new Timer { Interval = 20 };
+            timer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Text == caption && !(f is DialogueStringSearch));
+                if (box == null) return;
+                Click(box, answers.Dequeue());
+                if (answers.Count == 0) timer.Dispose();
+            };
+            timer.Start();
         }
 
         public static void Click(Control parent, string buttonText)
