@@ -293,6 +293,7 @@ namespace JavaBytecodeEditor
                     // The factory captures the query and case flag so Find Next can start a fresh
                     // pass over the current tree nodes after one pass runs out.
                     searchEnumeratorFactory = () => SearchStringRef(str, caseSensitive).GetEnumerator();
+                    if (searchEnumerator != null) searchEnumerator.Dispose(); searchEnumerator = null;
                     // Jumps to the first match right away, the same as pressing Find Next.
                     tsFindNext.PerformClick();
                 }
@@ -356,6 +357,7 @@ namespace JavaBytecodeEditor
                     bool caseSensitive = dlg.CaseSensitive;
 
                     searchEnumeratorFactory = () => SearchUtf8(str, caseSensitive).GetEnumerator();
+                    if (searchEnumerator != null) searchEnumerator.Dispose(); searchEnumerator = null;
                     tsFindNext.PerformClick();
                 }
             }

@@ -247,6 +247,8 @@ namespace JavaBytecodeEditor.Tests
         public void Utf8SearchSelectsAUtf8Constant()
         {
             FormMain form = UI.Open(UI.DataPath("Classic"));
+            // A String search with matches left must not carry over into the new search.
+            Assert.False(Search(form, "tsFindStringConstant", "O", false));
             Assert.False(Search(form, "tsFindUtf8Constant", "LocalVariableTable", true));
             Assert.Equal(UI.Node(form, "CPoolRoot", "CUtf8Root"), UI.Tree(form).SelectedNode.Parent);
             Assert.EndsWith(" LocalVariableTable", UI.Tree(form).SelectedNode.Text);
