@@ -27,15 +27,15 @@ namespace JavaBytecodeEditor.ClassFileNS {
             this.Access = (ClassAccess)Helpers.ReadU16BE(reader);
             this._ThisClass = (Class)this.Constants[Helpers.ReadU16BE(reader)];
             _ThisClass.AddReference(this);
-            // java/lang/Object is the only class with no superclass, so its super_class slot is
-            // read and dropped, and superIsNull marks the null as intended and not as
-            // uninitialized.
-            if (_ThisClass.Name.Content == "java/lang/Object") {
+            // java/lang/Object and module descriptors (super_class 0) have no superclass, so their
+            // super_class slot is read and dropped, and superIsNull marks the null as intended and
+            // not as uninitialized.
+            var superIndex = Helpers.ReadU16BE(reader);
+            if (_ThisClass.Name.Content == "java/lang/Object" || superIndex == 0) {
                _SuperClass = null;
                superIsNull = true;
-               Helpers.ReadU16BE(reader);
             } else {
-               _SuperClass = (Class)this.Constants[Helpers.ReadU16BE(reader)];
+               _SuperClass = (Class)this.Constants[superIndex];
                _SuperClass.AddReference(this);
             }
             var interfaces = Helpers.ReadU16BE(reader);
@@ -97,9 +97,9 @@ namespace JavaBytecodeEditor.ClassFileNS {
                   writer.Write(method.Emit());
                }
 
-               // The count written here is Attributes.Count, taken from the multi-value dictionary
-               // itself.
-               Helpers.WriteBE(writer, checked((ushort)this.Attributes.Count));
+               // The count written here is the number of attributes under all names, not the
+               // number of names.
+               Helpers.WriteBE(writer, checked((ushort)this.Attributes.Values.Sum(v => v.Count)));
                // Attributes is keyed by name and holds a list per name, so two attributes with the
                // same name are both kept and both written back, each as a name index, a 4-byte
                // length and its raw bytes.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using JavaBytecodeEditor.ClassFileNS.Constants;
 using Microsoft.Collections.Extensions;
@@ -69,7 +70,7 @@ namespace JavaBytecodeEditor.ClassFileNS
 				Helpers.WriteBE(bwr, Type.Number);
 
 				// The checked cast throws OverflowException if the count does not fit a u16.
-				Helpers.WriteBE(bwr, checked((ushort)Attributes.Count));
+				Helpers.WriteBE(bwr, checked((ushort)Attributes.Values.Sum(v => v.Count)));
 				foreach(JAttribute attr in Attributes.Values.Flatten())
 				{
 					Helpers.WriteBE(bwr, attr.Name.Number);

@@ -229,8 +229,17 @@ namespace JavaBytecodeEditor.ClassFileNS {
     /// <returns>Decoded string</returns>
     public static string ReadJString(this BinaryReader rdr) {
       // The two-byte big-endian length counts bytes, not characters; the bytes are then decoded as
-      // standard UTF-8.
-      return System.Text.Encoding.UTF8.GetString(rdr.ReadFull(ReadU16BE(rdr)));
+      // Java's modified UTF-8, where one, two or three bytes give one UTF-16 unit (so C0 80 is a
+      // null character, and a supplementary character is two three-byte surrogates).
+      var tmp = rdr.ReadFull(ReadU16BE(rdr));
+      var ret = new System.Text.StringBuilder(tmp.Length);
+      for (int i = 0; i < tmp.Length; i++) {
+        int c = tmp[i];
+        if (c >= 0xE0) c = (c & 0x0F) << 12 | (tmp[++i] & 0x3F) << 6 | tmp[++i] & 0x3F;
+        else if (c >= 0xC0) c = (c & 0x1F) << 6 | tmp[++i] & 0x3F;
+        ret.Append((char)c);
+      }
+      return ret.ToString();
     }
 
     /// <summary>
@@ -363,8 +372,11 @@ namespace JavaBytecodeEditor.ClassFileNS {
     /// <exception cref="System.IO.InvalidDataException"></exception>
     public static byte[] ToJBytes(this string v) {
       // The length limit applies to the encoded byte count, which can be larger than the character
-      // count for non-ASCII text.
-      var tmp = System.Text.Encoding.UTF8.GetBytes(v);
+      // count for non-ASCII text. Each UTF-16 unit is written in Java's modified UTF-8: a null
+      // character takes two bytes and each surrogate three.
+      var tmp = v.SelectMany(c => c != 0 && c < 0x80 ? new[] { (byte)c }
+        : c < 0x800 ? new[] { (byte)(0xC0 | c >> 6), (byte)(0x80 | c & 0x3F) }
+        : new[] { (byte)(0xE0 | c >> 12), (byte)(0x80 | c >> 6 & 0x3F), (byte)(0x80 | c & 0x3F) }).ToArray();
       // The prefix is only 16 bits, so anything over 65535 bytes cannot be stored.
       if (tmp.Length > ushort.MaxValue) throw new InvalidDataException();
       // Two extra bytes hold the big-endian length, e.g. "abc" becomes 00 03 61 62 63.

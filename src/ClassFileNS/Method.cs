@@ -101,7 +101,7 @@ namespace JavaBytecodeEditor.ClassFileNS
                     Helpers.WriteBE(wtr, this.Name.Number);
                     Helpers.WriteBE(wtr, this.Type.Number);
                     // This count must equal the number of flattened attributes written below.
-                    Helpers.WriteBE(wtr, checked((ushort)this.Attributes.Count));
+                    Helpers.WriteBE(wtr, checked((ushort)this.Attributes.Values.Sum(v => v.Count)));
                     foreach (var attr in Helpers.Flatten(Attributes.Values))
                     {
                         Helpers.WriteBE(wtr, attr.Name.Number);

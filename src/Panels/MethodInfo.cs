@@ -20,8 +20,8 @@ namespace JavaBytecodeEditor.Panels
         /// </summary>
         bool isJava8Interface = false;
         /// <summary>
-        /// Once set, the unlock paths below leave Static, Final, Synchronized, Native and Abstract
-        /// disabled.
+        /// While set, the unlock paths below leave Static, Final, Synchronized, Native and Abstract
+        /// disabled. A regular name clears it again.
         /// </summary>
         bool isInit = false; // <init> has special restrictions
 
@@ -61,7 +61,8 @@ namespace JavaBytecodeEditor.Panels
                 // These four stay off for every interface, whatever the class file version.
                 cbProtected.Enabled = cbFinal.Enabled = cbSynchronized.Enabled = cbNative.Enabled = false;
                 cbProtected.Checked = cbFinal.Checked = cbSynchronized.Checked = cbNative.Checked = false;
-                if (m.ClassFile.VersionMajor < 52) // before Java 8
+                // The static initializer keeps the locks its name set above.
+                if (m.ClassFile.VersionMajor < 52 && !(tbName.Text == "<clinit>" && tbSignature.Text == "()V")) // before Java 8
                 {
                     cbPublic.Enabled = cbAbstract.Enabled = false;
                     cbPublic.Checked = cbAbstract.Checked = true; // force interface methods to be public and abstract
@@ -136,11 +137,12 @@ namespace JavaBytecodeEditor.Panels
             else
             {
                 cbPrivate.Enabled = !cbProtected.Checked && !cbPublic.Checked && (!method.ClassFile.IsInterface || isJava8Interface);
-                // These four stay locked for "<init>". Strict has no such lock.
+                // These four stay locked for "<init>", and Final, Synchronized and Native for
+                // every interface method. Strict has no such lock.
                 cbStatic.Enabled = !isInit;
-                cbFinal.Enabled = !isInit;
-                cbSynchronized.Enabled = !isInit;
-                cbNative.Enabled = !isInit;
+                cbFinal.Enabled = !isInit && !method.ClassFile.IsInterface;
+                cbSynchronized.Enabled = !isInit && !method.ClassFile.IsInterface;
+                cbNative.Enabled = !isInit && !method.ClassFile.IsInterface;
                 cbStrict.Enabled = true;
             }
         }
@@ -184,6 +186,7 @@ namespace JavaBytecodeEditor.Panels
             }
             else
             {
+                isInit = false;
                 // Unlock restoring regular methods
                 cbAbstract.Enabled = cbBridge.Enabled = cbFinal.Enabled = cbVarArgs.Enabled = cbNative.Enabled = cbStatic.Enabled = cbSynchronized.Enabled
                     = cbSynthetic.Enabled = true;

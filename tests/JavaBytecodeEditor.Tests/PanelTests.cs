@@ -135,6 +135,12 @@ namespace JavaBytecodeEditor.Tests
             Assert.True(Box(before8, "cbPublic").Checked && Box(before8, "cbAbstract").Checked);
             foreach (string name in new[] { "cbPublic", "cbAbstract", "cbProtected", "cbFinal", "cbSynchronized", "cbNative", "cbPrivate" })
                 Assert.False(Box(before8, name).Enabled, name);
+            Method fail = cf.Methods.First(m => m.Name.Content == "fail");
+            fail.Name = cf.Constants.CreateUtf8("<clinit>");
+            fail.Access = MethodAccess.Static;
+            MethodInfo clinit = new MethodInfo(fail);
+            Assert.True(Box(clinit, "cbStatic").Checked);
+            Assert.False(Box(clinit, "cbAbstract").Checked || Box(clinit, "cbPublic").Checked);
 
             cf.VersionMajor = 52;
             MethodInfo java8 = MethodPanel(cf, "run");

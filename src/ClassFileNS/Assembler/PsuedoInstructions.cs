@@ -196,7 +196,7 @@ namespace JavaBytecodeEditor.ClassFileNS
                     return Label;
                 case Type.Offset:
                     // Offsets keep their sign on display, for example +5 or -3.
-                    return string.Format("{0:+0,-0}", Offset);
+                    return string.Format("{0:+0;-0}", Offset);
                 case Type.Absolute:
                     return Target.ToString();
             }

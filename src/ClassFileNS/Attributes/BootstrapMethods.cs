@@ -152,7 +152,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Attributes
                     if (value.Pool != parent.ClassFile.Constants)
                         throw new ArgumentException("Pool mismatch", "value");
                     // Only loadable constant kinds are accepted as arguments through this setter.
-                    if (value is Long || value is Float || value is Constants.Double || value is Integer || value is Constants.String || value is MethodHandle)
+                    if (value is Long || value is Float || value is Constants.Double || value is Integer || value is Constants.String || value is Class || value is MethodHandle || value is MethodType)
                     {
                         param[i] = value;
                         value.AddReference(this);

@@ -88,8 +88,8 @@ namespace JavaBytecodeEditor.ClassFileNS.Constants
             else if (!(obj is MethodHandle))
                 return false;
 
-            // Only the reference is compared, so two handles that differ just in Type are equal.
-            return Reference == ((MethodHandle)obj).Reference;
+            // Kind and reference are both compared, so handles that differ just in Type stay apart.
+            return Type == ((MethodHandle)obj).Type && Reference == ((MethodHandle)obj).Reference;
         }
 
         public override byte[] Emit()
@@ -104,7 +104,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Constants
 
         public override int GetHashCode()
         {
-            return ~Reference.GetHashCode();
+            return ~Reference.GetHashCode() ^ (int)Type;
         }
 
         public override string ToString()

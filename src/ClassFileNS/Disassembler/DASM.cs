@@ -615,13 +615,12 @@ namespace JavaBytecodeEditor.ClassFileNS.Disassembler
                     opcodePrefix.Append(opcodePrefixSep).Append(l).Append(": ");
                     opcodePrefixSep = Environment.NewLine;
 
-					newActives.AddRange(numbers.Where(v => v.StartPC.Label == l));
+					newActives.AddRange(numbers.Where(v => v.StartPC.Label == l && !inst.Labels.Contains(v.EndPC.Label)));
 					newInactives.AddRange(currents.Where(v => v.EndPC.Label == l));
                 }
 
-				// Lists are updated only after all labels on the instruction are scanned, so a
-				// range that starts and ends at the same instruction is still recorded on both
-				// sides.
+				// Lists are updated only after all labels on the instruction are scanned. A range
+				// that starts and ends at the same instruction is empty, so it is never activated.
 				numbers.RemoveAll(i => newActives.Contains(i));
 				currents.RemoveAll(i => newInactives.Contains(i));
 

@@ -44,7 +44,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
         /// <param name="owner">Owner/context of the instruction</param>
         /// <param name="index">Index of referenced in the owner class file's constant pool</param>
         public Ldc2(JCode owner, ushort index)
-            : base(owner, ByteCode.Ldc)
+            : base(owner, ByteCode.Ldc2W)
         {
             this.Constant = owner.ClassFile.Constants[index];
         }
