@@ -72,7 +72,7 @@ namespace JavaBytecodeEditor.ClassFileNS
         public IReadOnlyCollection<IReferencer> GetReferencers()
         {
             HashSet<IReferencer> referencers = new HashSet<IReferencer>();
-            List<WeakReference<IReferencer>> wtd = new List<WeakReference<IReferencer>>();
+            List<WeakReference<IReferencer>> toRemove = new List<WeakReference<IReferencer>>();
             IReferencer target;
             foreach (var r in this.referencers)
             {
@@ -88,7 +88,7 @@ namespace JavaBytecodeEditor.ClassFileNS
                             // check recurses up the chain of constants.
                             if (!(target as Constant).GetReferencers().Any()) //Referencing constant no longer used?
                             {
-                                wtd.Add(r); //...yes, this can prevent deadlock.
+                                toRemove.Add(r); //...yes, this can prevent deadlock.
                             }
                             else
                             {
@@ -102,15 +102,15 @@ namespace JavaBytecodeEditor.ClassFileNS
                     }
                     else
                     {
-                        wtd.Add(r); //Duplicate or redirected; remove it.
+                        toRemove.Add(r); //Duplicate or redirected; remove it.
                     }
                 }
                 else
                 {
-                    wtd.Add(r); //Dead reference; remove it.
+                    toRemove.Add(r); //Dead reference; remove it.
                 }
             }
-            foreach (var item in wtd)
+            foreach (var item in toRemove)
                 this.referencers.Remove(item);
             return new ReadOnlyWrapper<IReferencer>(referencers);
         }

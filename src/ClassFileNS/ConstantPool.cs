@@ -168,7 +168,7 @@ namespace JavaBytecodeEditor.ClassFileNS {
             var origContents = backward.Keys.ToList();
             var origKeys = new Dictionary<Constant, ushort>(backward);
 
-            var known = new List<Constant>();
+            var removed = new List<Constant>();
 
             forward.Clear();
             backward.Clear();
@@ -178,12 +178,12 @@ namespace JavaBytecodeEditor.ClassFileNS {
             // Repeats until a pass removes nothing, because removing an unreferenced constant can
             // leave the constants it pointed to without referencers too.
             while (true) {
-                known.Clear();
+                removed.Clear();
                 GC.Collect();
 
 
                 foreach (var c in origContents.Where(c => !c.GetReferencers().Any())) {
-                    known.Add(c);
+                    removed.Add(c);
                     logger.Debug("Removing {0} from constant pool, was #{1}", c, origKeys[c]);
                     origKeys.Remove(c);
                 }
@@ -191,11 +191,11 @@ namespace JavaBytecodeEditor.ClassFileNS {
 
                 // Removal happens after the scan, so origContents is not changed while the query
                 // over it is enumerated.
-                foreach (var c in known) {
+                foreach (var c in removed) {
                     origContents.Remove(c);
                 }
-                logger.Info("{0} constsnts removed. Loop {1}", known.Count, iteration++);
-                if (known.Count == 0) break;
+                logger.Info("{0} constsnts removed. Loop {1}", removed.Count, iteration++);
+                if (removed.Count == 0) break;
             }
 
             // ldc takes a one-byte index, so the constants it loads must sit within the first 255

@@ -16,8 +16,8 @@ namespace JavaBytecodeEditor.ClassFileNS
 	{
 		public readonly ClassFile ClassFile;
 
-		private FieldAccess ga;
-		public FieldAccess Access { get { return ga; } set { ga = value; } }
+		private FieldAccess access;
+		public FieldAccess Access { get { return access; } set { access = value; } }
 		private Utf8 _name = null;
 		/// <exception cref="InvalidOperationException">Not initialized</exception>
 		public Utf8 Name { get { if (_name == null) throw new InvalidOperationException("Not initialized"); return _name; } set { if (value == null) throw new ArgumentNullException("value"); if (value.Pool != ClassFile.Constants) throw new ArgumentException("Pool mismatch", "value"); _name = value; _name.AddReference(this); } }

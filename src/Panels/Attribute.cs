@@ -84,11 +84,11 @@ namespace JavaBytecodeEditor.Panels {
 
         /// <summary>
         /// Colours the mnemonics of ASM.Instructions and the pseudo-instructions of
-        /// ASM.PsuedoInstructions in the listing.
+        /// ASM.PseudoInstructions in the listing.
         /// </summary>
         private void ColourListing() {
             HashSet<string> mnemonics = new HashSet<string>(ASM.Instructions);
-            HashSet<string> pseudo = new HashSet<string>(ASM.PsuedoInstructions);
+            HashSet<string> pseudo = new HashSet<string>(ASM.PseudoInstructions);
             foreach (Match m in Regex.Matches(rtbContent.Text, @"\.?\w+")) {
                 if (mnemonics.Contains(m.Value) || pseudo.Contains(m.Value)) {
                     rtbContent.Select(m.Index, m.Length);

@@ -143,15 +143,15 @@ namespace JavaBytecodeEditor.ClassFileNS.Attributes
             this.ClassFile.Constants.ZeroIsNull = true;
             for (int i = 0; i < count; i++)
             {
-                var binfo = new Info();
-                binfo.parent = this;
+                var info = new Info();
+                info.parent = this;
                 // Each entry is 8 bytes after the 2-byte count, as four u16 fields: inner class,
                 // outer class, name and access. For example, entry 3 starts at 2 + 3 * 8 = 26.
-                binfo.ThisClass = (Class)ClassFile.Constants[Helpers.GetU16BE(data, 2 + i * 8 + 0)];
-                binfo.OuterClass = (Class)ClassFile.Constants[Helpers.GetU16BE(data, 2 + i * 8 + 2)];
-                binfo.ThisName = (Utf8)ClassFile.Constants[Helpers.GetU16BE(data, 2 + i * 8 + 4)];
-                binfo.Access = (InnerClassAccess)Helpers.GetU16BE(data, 2 + i * 8 + 6);
-                Classes.Add(binfo);
+                info.ThisClass = (Class)ClassFile.Constants[Helpers.GetU16BE(data, 2 + i * 8 + 0)];
+                info.OuterClass = (Class)ClassFile.Constants[Helpers.GetU16BE(data, 2 + i * 8 + 2)];
+                info.ThisName = (Utf8)ClassFile.Constants[Helpers.GetU16BE(data, 2 + i * 8 + 4)];
+                info.Access = (InnerClassAccess)Helpers.GetU16BE(data, 2 + i * 8 + 6);
+                Classes.Add(info);
             }
             this.ClassFile.Constants.ZeroIsNull = false;
         }
@@ -399,14 +399,13 @@ namespace JavaBytecodeEditor.ClassFileNS.Attributes
             Table = new List<Info>(count);
             for (int i = 0; i < count; i++)
             {
-                Info rti;
-                rti = new Info();
+                var info = new Info();
                 // Bytecode offsets become labels named BC_ followed by four hex digits, so offset
                 // 0x1a becomes BC_001a. Emit resolves these labels against the owning code's label
                 // map.
-                rti.PC = new BranchTarget(string.Format("BC_{0:x4}", Helpers.GetU16BE(data, 2 + i * 4)));
-                rti.Line = Helpers.GetU16BE(data, 2 + i * 4 + 2);
-                Table.Add(rti);
+                info.PC = new BranchTarget(string.Format("BC_{0:x4}", Helpers.GetU16BE(data, 2 + i * 4)));
+                info.Line = Helpers.GetU16BE(data, 2 + i * 4 + 2);
+                Table.Add(info);
             }
         }
 

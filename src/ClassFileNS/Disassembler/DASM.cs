@@ -508,16 +508,16 @@ namespace JavaBytecodeEditor.ClassFileNS.Disassembler
 		/// Treats two local variable entries as the same variable when name, descriptor and slot
 		/// all match, so a variable split across several ranges shares one allocation number.
 		/// </summary>
-		public class VariableNameTypeIndexEuqalityComparer : EqualityComparer<LocalVariableTable.Info>
+		public class VariableNameTypeIndexEqualityComparer : EqualityComparer<LocalVariableTable.Info>
 		{
 			private static IEqualityComparer<LocalVariableTable.Info> _defaultComparer = null;
 
-			VariableNameTypeIndexEuqalityComparer() { }
+			VariableNameTypeIndexEqualityComparer() { }
             /// <summary>
             /// Lazily created singleton; the unsynchronised check can build more than one instance
             /// under concurrent first access, which is harmless because the comparer has no state.
             /// </summary>
-            public static IEqualityComparer<LocalVariableTable.Info> Default{ get { return _defaultComparer ?? ( _defaultComparer = new VariableNameTypeIndexEuqalityComparer()); } }
+            public static IEqualityComparer<LocalVariableTable.Info> Default{ get { return _defaultComparer ?? ( _defaultComparer = new VariableNameTypeIndexEqualityComparer()); } }
             public override bool Equals(LocalVariableTable.Info a, LocalVariableTable.Info b)
 			{
 				return a.Name == b.Name && a.VariableIndex == b.VariableIndex && a.Descriptor == b.Descriptor;
@@ -541,7 +541,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Disassembler
             List<LocalVariableTable> locals = null;
 
 			var currents = new List<LocalVariableTable.Info>();
-            var numbers = new List<LocalVariableTable.Info>();
+            var pending = new List<LocalVariableTable.Info>();
 
 			var newActives = new List<LocalVariableTable.Info>();
 			var newInactives = new List<LocalVariableTable.Info>();
@@ -559,18 +559,18 @@ namespace JavaBytecodeEditor.ClassFileNS.Disassembler
 						// The first occurrence of a name, descriptor and slot gets a fresh number
 						// and emits a .local line. Later ranges of the same variable reuse that
 						// number and emit nothing.
-						if (!numbers.Contains(local, VariableNameTypeIndexEuqalityComparer.Default))
+						if (!pending.Contains(local, VariableNameTypeIndexEqualityComparer.Default))
 						{
 							local.AllocNum = localnumber++;
 							retVal.AppendFormat(".local {1}${2} {3} {0}", local.VariableIndex, local.Name.Content, local.AllocNum, local.Descriptor.Content).AppendLine();
 						}
 						else
 						{
-							local.AllocNum = numbers.Where(x => VariableNameTypeIndexEuqalityComparer.Default.Equals(x, local)).First().AllocNum;
+							local.AllocNum = pending.Where(x => VariableNameTypeIndexEqualityComparer.Default.Equals(x, local)).First().AllocNum;
 						}
 						// Every range goes into the pending list, duplicates included, so each
 						// range can become active at its own start label.
-						numbers.Add(local);
+						pending.Add(local);
                     }
                 }
             }
@@ -615,18 +615,18 @@ namespace JavaBytecodeEditor.ClassFileNS.Disassembler
                     opcodePrefix.Append(opcodePrefixSep).Append(l).Append(": ");
                     opcodePrefixSep = Environment.NewLine;
 
-					newActives.AddRange(numbers.Where(v => v.StartPC.Label == l && !inst.Labels.Contains(v.EndPC.Label)));
+					newActives.AddRange(pending.Where(v => v.StartPC.Label == l && !inst.Labels.Contains(v.EndPC.Label)));
 					newInactives.AddRange(currents.Where(v => v.EndPC.Label == l));
                 }
 
 				// Lists are updated only after all labels on the instruction are scanned. A range
 				// that starts and ends at the same instruction is empty, so it is never activated.
-				numbers.RemoveAll(i => newActives.Contains(i));
+				pending.RemoveAll(i => newActives.Contains(i));
 				currents.RemoveAll(i => newInactives.Contains(i));
 
 				// Ranges that end go back to pending, so a later instruction carrying the same
 				// start label can reactivate them.
-				numbers.AddRange(newInactives);
+				pending.AddRange(newInactives);
                 currents.AddRange(newActives);
 
                 // Names are used only when a variable table exists. A slot with no active range

@@ -34,25 +34,25 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
         /// <summary>
         /// Emitted as a single byte after the two-byte class index.
         /// </summary>
-        public byte Dimentions { get; set; }
+        public byte Dimensions { get; set; }
 
         public MultiANewArray(JCode owner, ushort index, byte dimension)
             : base(owner, ByteCode.MultiANewArray)
         {
             this.Class = (JavaBytecodeEditor.ClassFileNS.Constants.Class)owner.ClassFile.Constants[index];
-            this.Dimentions = dimension;
+            this.Dimensions = dimension;
         }
 
         public override byte[] Emit(ushort offset, Dictionary<ushort, LabelPatchInfo> labelPatch)
         {
             // The operand is the pool index of the class constant, in big-endian order.
             byte[] tmp = Helpers.ToBytesBE(Class.Number);
-            return new byte[] { 0xC5, tmp[0], tmp[1], this.Dimentions };
+            return new byte[] { 0xC5, tmp[0], tmp[1], this.Dimensions };
         }
 
         public override string ToString()
         {
-            return string.Format("MultiANewArray {1} {0}", Class.Explain(), this.Dimentions);
+            return string.Format("MultiANewArray {1} {0}", Class.Explain(), this.Dimensions);
         }
 
         protected override IEnumerable<Constant> GetReferences()

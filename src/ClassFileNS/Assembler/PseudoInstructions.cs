@@ -60,7 +60,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Assembler
             #endregion Manual added
         };
 
-        public static readonly string[] PsuedoInstructions = new string[]
+        public static readonly string[] PseudoInstructions = new string[]
         {
             ".exc", ".stack", ".locals", ".local", ".try", ".catch", ".finally", ".alias"
         };
