@@ -111,7 +111,7 @@ namespace JavaBytecodeEditor.ClassFileNS {
       for (var i = 0; i < (length / 2); ++i) {
         var t = v[start + i];
         // neglecting middle element if length is odd, as it doesn't needs to be swaped
-        unchecked { v[start + i] = v[start + length - i - 1]; }
+        v[start + i] = v[start + length - i - 1];
         // The array is changed in place and the same instance is returned, so callers may ignore
         // the return value.
         v[start + length - i - 1] = t;
@@ -141,7 +141,7 @@ namespace JavaBytecodeEditor.ClassFileNS {
       // Leaves the input untouched, unlike Reverse, which swaps in place.
       var t = new T[v.Length];
       for (var i = 0; i < v.Length; ++i) {
-        t[i] = v[unchecked(v.Length - 1 - i)];
+        t[i] = v[v.Length - 1 - i];
       }
       return t;
     }
@@ -380,8 +380,8 @@ namespace JavaBytecodeEditor.ClassFileNS {
       // The prefix is only 16 bits, so anything over 65535 bytes cannot be stored.
       if (tmp.Length > ushort.MaxValue) throw new InvalidDataException();
       // Two extra bytes hold the big-endian length, e.g. "abc" becomes 00 03 61 62 63.
-      var ret = new byte[unchecked(tmp.Length) + 2];
-      Array.Copy(unchecked((ushort)(tmp.Length)).ToBytesBE(), ret, 2);
+      var ret = new byte[tmp.Length + 2];
+      Array.Copy(((ushort)tmp.Length).ToBytesBE(), ret, 2);
       Array.Copy(tmp, 0, ret, 2, tmp.Length);
       return ret;
     }
@@ -537,13 +537,13 @@ namespace JavaBytecodeEditor.ClassFileNS {
       // Throws if first, more or any element of more is null; a checked add guards the total
       // length against overflow.
       int len = more.Sum(arr => arr.Length);
-      len = checked(len + unchecked(first.Length));
+      len = checked(len + first.Length);
       T[] res = new T[len];
       Array.Copy(first, res, first.Length);
       // i tracks the write position, starting right after the copy of first.
       for (int i = first.Length, j = 0; j < more.Length; ++j) {
         Array.Copy(more[j], 0, res, i, more[j].Length);
-        i = checked(i + unchecked(more[j].Length));
+        i = checked(i + more[j].Length);
       }
       return res;
     }

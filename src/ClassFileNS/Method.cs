@@ -77,7 +77,7 @@ namespace JavaBytecodeEditor.ClassFileNS
             this._type = (Utf8)this.ClassFile.Constants[Helpers.ReadU16BE(rdr)];
             this._type.AddReference(this);
             int count = Helpers.ReadU16BE(rdr);
-            for (int i = 0; i < count; i = checked(i + 1))
+            for (int i = 0; i < count; i++)
             {
                 JAttribute t = JAttribute.ParseAttribute(this.ClassFile, rdr, this, ignoreAttr);
                 // The key is the attribute name. MultiValueDictionary allows several attributes

@@ -20,9 +20,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Attributes
         /// </summary>
         public class Info : IReferencer
         {
-#pragma warning disable 0649
             internal LocalVariableTable parent;
-#pragma warning restore 0649
             private Utf8 _name;
             private Utf8 _desc;
 

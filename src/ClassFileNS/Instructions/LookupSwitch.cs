@@ -19,7 +19,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
         public LookupSwitch(JCode owner, byte[] code, ref ushort offset)
             : base(owner, ByteCode.LookupSwitch)
         {
-            if (code[checked((int)offset)] != 0xab)
+            if (code[offset] != 0xab)
                 throw new InvalidDataException();
 
             ushort head = offset;
@@ -37,7 +37,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
 
             offset = checked((ushort)(offset + 4));
             // A negative npairs gives no iterations, which leaves an empty table.
-            for (int i = 0; i < npairs; i = checked(i + 1))
+            for (int i = 0; i < npairs; i++)
             {
                 int value = Helpers.Signed(Helpers.GetU32BE(code, offset));
                 int branch = Helpers.Signed(Helpers.GetU32BE(code, checked(offset + 4)));
@@ -91,7 +91,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
                 // table is written in.
                 Helpers.PutBE(r, paddingLength + 9 + (i * 8), (Helpers.UnSigned(kv.Key)));
                 Helpers.PutBE(r, paddingLength + 9 + (i * 8) + 4, (Helpers.UnSigned(tmpTarget.Offset)));
-                i = checked(i + 1);
+                i++;
             }
             // Guards against LookupTable changing size after npairs was taken.
             if (i != npairs)

@@ -19,7 +19,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
         public TableSwitch(JCode owner, byte[] code, ref ushort offset)
             : base(owner, ByteCode.TableSwitch)
         {
-            if (code[checked((int)offset)] != 0xaa)
+            if (code[offset] != 0xaa)
                 throw new InvalidDataException();
 
             ushort head = offset;
@@ -37,7 +37,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
             this.JumpTable = new List<BranchTarget>(count);
             // A high value below the low value gives a count of zero or less, so no entries are
             // read.
-            for (int i = 0; i < count; i = checked(i + 1))
+            for (int i = 0; i < count; i++)
             {
                 this.JumpTable.Add(new BranchTarget(String.Format("BC_{0:x4}", checked((ushort)(head + Helpers.Signed(Helpers.GetU32BE(code, offset)))))));
                 offset = checked((ushort)(offset + 4));
@@ -87,7 +87,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
 
                 // 13 is 1 + 4 + 4 + 4: the opcode plus the default, low and high fields.
                 Helpers.PutBE(r, paddingLength + 13 + (i * 4), Helpers.UnSigned(tmp.Offset));
-                i = checked(i + 1);
+                i++;
             }
             if (i != count)
                 throw new Exception();

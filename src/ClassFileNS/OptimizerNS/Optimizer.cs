@@ -12,9 +12,8 @@ namespace JavaBytecodeEditor.ClassFileNS.OptimizerNS
             // instance, leaving other values under the same key in place.
             var toRemove = new MultiValueDictionary<string, JAttribute>();
             foreach (var key in f.Attributes.Keys)
-                foreach (var attr in f.Attributes[key])
+                foreach (var a in f.Attributes[key])
                 {
-                    var a = attr;
                     if (a is INonCriticalAttr && !keepNonCritical)
                         toRemove.Add(key, a);
                     else if (a is IDebugInfoAttr && !keepDebug)
@@ -23,9 +22,8 @@ namespace JavaBytecodeEditor.ClassFileNS.OptimizerNS
                         toRemove.Add(key, a);
                 }
             foreach (var c in toRemove)
-                foreach (var v in c.Value)
+                foreach (var a in c.Value)
                 {
-                    var a = v;
                     f.Attributes.Remove(c.Key, a);
                 }
             // Methods and fields are cleaned with the same flags after the class-level pass.
@@ -37,9 +35,8 @@ namespace JavaBytecodeEditor.ClassFileNS.OptimizerNS
         {
             var toRemove = new MultiValueDictionary<string, JAttribute>();
             foreach (var key in f.Attributes.Keys)
-                foreach (var attr in f.Attributes[key])
+                foreach (var a in f.Attributes[key])
                 {
-                    var a = attr;
                     if (a is INonCriticalAttr && !keepNonCritical)
                         toRemove.Add(key, a);
                     else if (a is IDebugInfoAttr && !keepDebug)
@@ -48,9 +45,8 @@ namespace JavaBytecodeEditor.ClassFileNS.OptimizerNS
                         toRemove.Add(key, a);
                 }
             foreach (var c in toRemove)
-                foreach (var v in c.Value)
+                foreach (var a in c.Value)
                 {
-                    var a = v;
                     f.Attributes.Remove(c.Key, a);
                 }
         }
@@ -59,9 +55,8 @@ namespace JavaBytecodeEditor.ClassFileNS.OptimizerNS
         {
             var toRemove = new MultiValueDictionary<string, JAttribute>();
             foreach (var key in f.Attributes.Keys)
-                foreach (var attr in f.Attributes[key])
+                foreach (var a in f.Attributes[key])
                 {
-                    var a = attr;
                     if (a is INonCriticalAttr && !keepNonCritical)
                         toRemove.Add(key, a);
                     else if (a is IDebugInfoAttr && !keepDebug)
@@ -72,9 +67,8 @@ namespace JavaBytecodeEditor.ClassFileNS.OptimizerNS
                         Run((JCode)a, keepNonCritical, keepDebug);
                 }
             foreach (var c in toRemove)
-                foreach (var v in c.Value)
+                foreach (var a in c.Value)
                 {
-                    var a = v;
                     f.Attributes.Remove(c.Key, a);
                 }
         }
@@ -83,9 +77,8 @@ namespace JavaBytecodeEditor.ClassFileNS.OptimizerNS
         {
             var toRemove = new MultiValueDictionary<string, JAttribute>();
             foreach (var key in f.Attributes.Keys)
-                foreach (var attr in f.Attributes[key])
+                foreach (var a in f.Attributes[key])
                 {
-                    var a = attr;
                     if (a is INonCriticalAttr && !keepNonCritical)
                         toRemove.Add(key, a);
                     else if (a is IDebugInfoAttr && !keepDebug)
@@ -100,9 +93,8 @@ namespace JavaBytecodeEditor.ClassFileNS.OptimizerNS
             // Removal waits until the scan ends, because changing f.Attributes while enumerating
             // its keys or value lists would break the enumeration.
             foreach (var c in toRemove)
-                foreach (var v in c.Value)
+                foreach (var a in c.Value)
                 {
-                    var a = v;
                     f.Attributes.Remove(c.Key, a);
                 }
         }
