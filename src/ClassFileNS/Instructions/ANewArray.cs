@@ -49,7 +49,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions {
       // The operand is the constant's current pool number, read at emit time so pool renumbering
       // is picked up.
       var t = Class.Number.ToBytesBE();
-      return new byte[] { 0xbd, t[0], t[1] };
+      return new byte[] { (byte)ByteCode.ANewArray, t[0], t[1] };
     }
 
     public override string ToString() {

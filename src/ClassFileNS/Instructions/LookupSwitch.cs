@@ -19,7 +19,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
         public LookupSwitch(JCode owner, byte[] code, ref ushort offset)
             : base(owner, ByteCode.LookupSwitch)
         {
-            if (code[offset] != 0xab)
+            if (code[offset] != (byte)ByteCode.LookupSwitch)
                 throw new InvalidDataException();
 
             ushort head = offset;
@@ -68,7 +68,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
                 tmpTarget.Offset = checked(tmpTarget.Target - offset);
             }
 
-            r[0] = 0xAB;    // LookupSwitch
+            r[0] = (byte)ByteCode.LookupSwitch;
             Helpers.PutBE(r, paddingLength + 1, (Helpers.UnSigned(tmpTarget.Offset)));
             Helpers.PutBE(r, paddingLength + 5, (Helpers.UnSigned(npairs)));
             int i = 0;

@@ -47,7 +47,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
         {
             // The operand is the pool index of the class constant, in big-endian order.
             byte[] tmp = Helpers.ToBytesBE(Class.Number);
-            return new byte[] { 0xC5, tmp[0], tmp[1], this.Dimensions };
+            return new byte[] { (byte)ByteCode.MultiANewArray, tmp[0], tmp[1], this.Dimensions };
         }
 
         public override string ToString()

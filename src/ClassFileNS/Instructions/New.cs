@@ -42,7 +42,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
         {
             // The operand is the pool index of the class constant, in big-endian order.
             byte[] tmp = Helpers.ToBytesBE(Class.Number);
-            return new byte[] { 0xBB, tmp[0], tmp[1] };
+            return new byte[] { (byte)ByteCode.New, tmp[0], tmp[1] };
         }
 
         public override string ToString()

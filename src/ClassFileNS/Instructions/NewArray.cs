@@ -51,7 +51,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
 
         public override byte[] Emit(ushort offset, Dictionary<ushort, LabelPatchInfo> labelPatch)
         {
-            return new byte[] { 0xBC, (byte)this.Type };
+            return new byte[] { (byte)ByteCode.NewArray, (byte)this.Type };
         }
 
         public override string ToString()

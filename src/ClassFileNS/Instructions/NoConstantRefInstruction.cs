@@ -106,7 +106,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions {
 
     public override byte[] Emit(ushort offset, Dictionary<ushort, LabelPatchInfo> labelPatch) {
       var t = Class.Number.ToBytesBE();
-      return new byte[] { 0xc0, t[0], t[1] };
+      return new byte[] { (byte)ByteCode.CheckCast, t[0], t[1] };
     }
 
     public override string ToString() {
@@ -212,10 +212,10 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions {
         var tmp2 = this.IncVal.UnSigned().ToBytesBE();
         // Wide form: the wide prefix, then iinc, then a 16-bit index and a 16-bit increment, six
         // bytes in all.
-        return new byte[] { 0xc4, 0x84, tmp[0], tmp[1], tmp2[0], tmp2[1] };
+        return new byte[] { (byte)ByteCode.Wide, (byte)ByteCode.IInc, tmp[0], tmp[1], tmp2[0], tmp2[1] };
       } else {
         // Short form: three bytes, with the increment stored as a signed byte.
-        return new byte[] { 0x84, (byte)this.Index, ((sbyte)this.IncVal).UnSigned() };
+        return new byte[] { (byte)ByteCode.IInc, (byte)this.Index, ((sbyte)this.IncVal).UnSigned() };
       }
     }
 

@@ -25,10 +25,10 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
             if (Value < SByte.MinValue || Value > SByte.MaxValue)
             {
                 byte[] tmp = Helpers.ToBytesBE(Helpers.UnSigned(Value));
-                return new byte[] { 0x11, tmp[0], tmp[1] };
+                return new byte[] { (byte)ByteCode.SIPush, tmp[0], tmp[1] };
             }
             else
-                return new byte[] { 0x10, unchecked((byte)Helpers.UnSigned(Value)) };
+                return new byte[] { (byte)ByteCode.BIPush, unchecked((byte)Helpers.UnSigned(Value)) };
         }
 
         public override string ToString()

@@ -19,7 +19,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
         public TableSwitch(JCode owner, byte[] code, ref ushort offset)
             : base(owner, ByteCode.TableSwitch)
         {
-            if (code[offset] != 0xaa)
+            if (code[offset] != (byte)ByteCode.TableSwitch)
                 throw new InvalidDataException();
 
             ushort head = offset;
@@ -61,7 +61,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Instructions
                 tmp.Offset = checked(tmp.Target - offset);
             }
 
-            r[0] = 0xAA;    // TableSwitch
+            r[0] = (byte)ByteCode.TableSwitch;
             Helpers.PutBE(r, paddingLength + 1, Helpers.UnSigned(tmp.Offset));
             Helpers.PutBE(r, paddingLength + 1 + 4, Helpers.UnSigned(this.StartValue));
             // The high value is rebuilt from the list length, so adding or removing entries
