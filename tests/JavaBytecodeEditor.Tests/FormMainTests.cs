@@ -12,7 +12,7 @@ using Xunit;
 namespace JavaBytecodeEditor.Tests
 {
     /// <summary>
-    /// The jobs of the main window, driven through its dialogs, menus and tree.
+    /// The main window, driven through its dialogs, menus and tree.
     /// </summary>
     public class FormMainTests : IDisposable
     {

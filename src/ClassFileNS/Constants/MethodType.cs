@@ -15,7 +15,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Constants
         public override byte Tag { get { return 16; } }
 
         // Bytecode
-        ushort name_index = 0;
+        ushort descriptor_index = 0;
 
         // Constant
         Utf8 _ref = null;
@@ -31,7 +31,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Constants
 
         internal MethodType(ConstantPool pool, BinaryReader rdr) : this(pool)
         {
-            name_index = Helpers.ReadU16BE(rdr);
+            descriptor_index = Helpers.ReadU16BE(rdr);
         }
 
         internal MethodType(ConstantPool pool, Utf8 u8ref) : this(pool)
@@ -48,15 +48,15 @@ namespace JavaBytecodeEditor.ClassFileNS.Constants
 
         internal override void PopulateReference()
         {
-            if (name_index != 0)
+            if (descriptor_index != 0)
             {
                 // The cast throws InvalidCastException if the index names anything but a Utf8
                 // entry.
-                _ref = (Utf8)Pool[name_index];
+                _ref = (Utf8)Pool[descriptor_index];
                 _ref.AddReference(this);
 
                 // Clearing the index makes a second call throw.
-                name_index = 0;
+                descriptor_index = 0;
                 return;
             }
 

@@ -11,7 +11,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Constants
 	{
 		public override byte Tag { get { return 0x08; } }
 
-		private ushort name_index = 0;
+		private ushort string_index = 0;
 		private Utf8 _ref = null;
 		/// <exception cref="InvalidOperationException">Not fully initialized.</exception>
 		public Utf8 Content { get { if (_ref == null) throw new InvalidOperationException("Not fully initialized."); return _ref; } }
@@ -40,7 +40,7 @@ namespace JavaBytecodeEditor.ClassFileNS.Constants
 		private String(ConstantPool pool) : base(pool) { }
 		internal String(ConstantPool pool, BinaryReader rdr) : this(pool)
 		{
-			name_index = Helpers.ReadU16BE(rdr);
+			string_index = Helpers.ReadU16BE(rdr);
 		}
 		internal String(ConstantPool pool, Utf8 u8ref) : this(pool)
 		{
@@ -55,11 +55,11 @@ namespace JavaBytecodeEditor.ClassFileNS.Constants
 		internal override void PopulateReference()
 		{
 			// Zero means already linked; a second call throws.
-			if (name_index != 0)
+			if (string_index != 0)
 			{
-				_ref = Pool[name_index] as Utf8;
+				_ref = Pool[string_index] as Utf8;
 				_ref.AddReference(this);
-				name_index = 0;
+				string_index = 0;
 			}
 			else throw new InvalidOperationException("Already initialized.");
 		}
